@@ -188,17 +188,6 @@ int FT_SetTimeouts(uint32_t handle, uint32_t readTimeout, uint32_t writeTimeout)
     return openDevice(handle) ? FT_OK : FT_INVALID_HANDLE;
 }
 
-int FT_GetStatus(uint32_t handle, uint32_t *amountInRxQueue, uint32_t *amountInTxQueue, uint32_t *eventStatus)
-{
-    Device *device = openDevice(handle);
-    if (!device)
-        return FT_INVALID_HANDLE;
-    *amountInRxQueue = device->queued;
-    *amountInTxQueue = 0;
-    *eventStatus = 0;
-    return FT_OK;
-}
-
 int FT_GetQueueStatus(uint32_t handle, uint32_t *amountInRxQueue)
 {
     Device *device = openDevice(handle);
@@ -206,6 +195,14 @@ int FT_GetQueueStatus(uint32_t handle, uint32_t *amountInRxQueue)
         return FT_INVALID_HANDLE;
     *amountInRxQueue = device->queued;
     return FT_OK;
+}
+
+int FT_GetStatus(uint32_t handle, uint32_t *amountInRxQueue, uint32_t *amountInTxQueue, uint32_t *eventStatus)
+{
+    int status = FT_GetQueueStatus(handle, amountInRxQueue);
+    if (status == FT_OK)
+        *amountInTxQueue = *eventStatus = 0;
+    return status;
 }
 
 int FT_GetLatencyTimer(uint32_t handle, uint8_t *timer)
@@ -228,14 +225,16 @@ int FT_SetLatencyTimer(uint32_t handle, uint8_t timer)
     return FT_OK;
 }
 
+static int validTransferSize(uint32_t size)
+{
+    return size >= 64 && size <= 65536 && size % 64 == 0;
+}
+
 int FT_SetUSBParameters(uint32_t handle, uint32_t inTransferSize, uint32_t outTransferSize)
 {
     if (!openDevice(handle))
         return FT_INVALID_HANDLE;
-    if (inTransferSize < 64 || inTransferSize > 65536 || inTransferSize % 64 != 0 ||
-        outTransferSize < 64 || outTransferSize > 65536 || outTransferSize % 64 != 0)
-        return FT_INVALID_PARAMETER;
-    return FT_OK;
+    return validTransferSize(inTransferSize) && validTransferSize(outTransferSize) ? FT_OK : FT_INVALID_PARAMETER;
 }
 
 int FT_GetComPortNumber(uint32_t handle, uint32_t *comPortNumber)

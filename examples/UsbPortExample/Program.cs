@@ -17,7 +17,7 @@ namespace UsbPortExample
                 string[] descriptions = UsbPort.ListDevicesByDescription();
                 Console.WriteLine(UsbPort.GetNumberOfDevices() + " device(s) attached");
                 for (int i = 0; i < serials.Length; i++)
-                    Console.WriteLine("  " + serials[i].TrimEnd('\0') + ": " + descriptions[i].TrimEnd('\0'));
+                    Console.WriteLine("  " + serials[i] + ": " + descriptions[i]);
 
                 port.OnOpen += (sender, e) => Console.WriteLine("Port opened");
                 port.OnClose += (sender, e) => Console.WriteLine("Port closed");

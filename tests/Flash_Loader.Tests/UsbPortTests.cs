@@ -20,8 +20,8 @@ namespace Flash_Loader.Tests
         public void ListsTheAttachedDevices()
         {
             Assert.Equal(2, UsbPort.GetNumberOfDevices());
-            Assert.Equal(new[] { "FT0001A", "FT0002B" }, Array.ConvertAll(UsbPort.ListDevicesBySerialNo(), s => s.TrimEnd('\0')));
-            Assert.Equal(new[] { "Pressure loader", "Flow loader" }, Array.ConvertAll(UsbPort.ListDevicesByDescription(), s => s.TrimEnd('\0')));
+            Assert.Equal(new[] { "FT0001A", "FT0002B" }, UsbPort.ListDevicesBySerialNo());
+            Assert.Equal(new[] { "Pressure loader", "Flow loader" }, UsbPort.ListDevicesByDescription());
         }
 
         [Fact]
@@ -33,10 +33,10 @@ namespace Flash_Loader.Tests
             com.OnClose += (sender, e) => events.Add("close");
             com.Open(1);
             Assert.True(com.Active);
-            com.OpenBySerialNo(UsbPort.ListDevicesBySerialNo()[0]);
+            com.OpenBySerialNo("FT0001A");
             Assert.True(port.GetComPortNumber(out uint comPort));
             Assert.Equal(1u, comPort);
-            com.OpenByDescription(UsbPort.ListDevicesByDescription()[1]);
+            com.OpenByDescription("Flow loader");
             Assert.True(port.GetComPortNumber(out comPort));
             Assert.Equal(2u, comPort);
             com.Close();
@@ -63,7 +63,7 @@ namespace Flash_Loader.Tests
         [Fact]
         public void ConfiguresTheLine()
         {
-            port.OpenBySerialNo(UsbPort.ListDevicesBySerialNo()[1]);
+            port.OpenBySerialNo("FT0002B");
             port.SetBaudRate(115200);
             port.SetTimeouts(500, 500);
             port.FT_SetUSBParameters(4096, 4096);

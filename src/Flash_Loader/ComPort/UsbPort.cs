@@ -372,7 +372,7 @@ namespace Flash_Loader
             {
                 if ((status = FT_ListDevices((uint)index, ptr, flags)) != FT_STATUS.FT_OK)
                     throw new Exception(GetStatusString(status));
-                return Encoding.ASCII.GetString(buff, 0, buff.Length);
+                return Encoding.ASCII.GetString(buff, 0, buff.Length).TrimEnd('\0');
             }
         }
 
@@ -430,7 +430,7 @@ namespace Flash_Loader
             if (ftHandle > 0)
                 Close();
             FT_STATUS status;
-            fixed (byte* ptr = Encoding.ASCII.GetBytes(devSerial))
+            fixed (byte* ptr = Encoding.ASCII.GetBytes(devSerial + "\0"))
             {
                 if ((status = FT_OpenEx(ptr, FT_OPEN_BY_SERIAL_NUMBER, ref ftHandle)) != FT_STATUS.FT_OK)
                 {
@@ -447,7 +447,7 @@ namespace Flash_Loader
             if (ftHandle > 0)
                 Close();
             FT_STATUS status;
-            fixed (byte* ptr = Encoding.ASCII.GetBytes(devDescription))
+            fixed (byte* ptr = Encoding.ASCII.GetBytes(devDescription + "\0"))
             {
                 if ((status = FT_OpenEx(ptr, FT_OPEN_BY_DESCRIPTION, ref ftHandle)) != FT_STATUS.FT_OK)
                 {

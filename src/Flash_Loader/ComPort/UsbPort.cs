@@ -133,7 +133,7 @@ namespace Flash_Loader
         (
             UInt32 ftHandle,
             void* lpBuffer,
-            UInt32 dwBytesToRead,
+            UInt32 dwBytesToWrite,
             ref UInt32 lpdwBytesWritten
         );
 

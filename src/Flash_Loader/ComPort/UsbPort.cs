@@ -477,7 +477,7 @@ namespace Flash_Loader
             if (ftHandle <= 0)
                 return 0;
             FT_STATUS status;
-            var ret = (uint) 0;
+            uint ret = 0;
             fixed (byte* ptr = buffer)
             {
                 if ((status = FT_Read(ftHandle, ptr + offset, (uint) count, ref ret)) != FT_STATUS.FT_OK)
@@ -491,7 +491,7 @@ namespace Flash_Loader
             if (ftHandle <= 0)
                 return 0;
             FT_STATUS status;
-            var ret = (uint)0;
+            uint ret = 0;
             fixed (byte* ptr = buffer)
             {
                 if ((status = FT_Write(ftHandle, ptr + offset, (uint) count, ref ret)) != FT_STATUS.FT_OK)

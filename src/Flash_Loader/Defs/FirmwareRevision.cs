@@ -21,7 +21,7 @@ namespace Flash_Loader
         {
             type  = (DevType)(buf[0] & 0xF0);
             major = (byte)(buf[0] & 0x0F);
-            minor = (byte)(buf[1]);
+            minor = buf[1];
             LangId[0] = buf[2];
             LangId[1] = buf[3];
         }
@@ -31,7 +31,7 @@ namespace Flash_Loader
         {
             type = (DevType)(buf[offset] & 0xF0);
             major = (byte)(buf[offset] & 0x0F);
-            minor = (byte)(buf[1+offset]);
+            minor = buf[1+offset];
             LangId[0] = buf[2+offset];
             LangId[1] = buf[3+offset];
         }
@@ -46,7 +46,7 @@ namespace Flash_Loader
                 byte temp = Byte.Parse(s[0]);
                 type = (DevType)(temp & 0xF0);
                 major = (byte)(temp & 0x0F);
-                minor = (byte)(Byte.Parse(s[1]));
+                minor = Byte.Parse(s[1]);
             }
         }
 

@@ -105,8 +105,7 @@ namespace Flash_Loader
 
         public override int GetHashCode()
         {
-            int iRet = type.GetHashCode() + major.GetHashCode() + minor.GetHashCode() + LangId[0].GetHashCode() + (LangId[1].GetHashCode() << 8);
-            return(iRet);
+            return type.GetHashCode() + major.GetHashCode() + minor.GetHashCode() + LangId[0].GetHashCode() + (LangId[1].GetHashCode() << 8);
         }
 
         public DevType Type 

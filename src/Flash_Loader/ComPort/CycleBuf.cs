@@ -17,11 +17,11 @@ namespace Flash_Loader
 
         public unsafe void Add(byte[] data, int size)
         {
-            fixed (byte* dataP = buf)
+            fixed (byte* bufP = buf)
             {
                 for (int i=0 ; i<size ; i++)
                 {
-                    dataP[writeIndex++] = data[i];
+                    bufP[writeIndex++] = data[i];
                     writeIndex %= buf.Length;
                     dataCount++;
                     if (writeIndex == readIndex)
@@ -38,11 +38,11 @@ namespace Flash_Loader
             int tempReadIdx = readIndex;
             size = Math.Min(size, data.Length);
             size = Math.Min(size, dataCount);
-            fixed (byte* dataP = buf)
+            fixed (byte* bufP = buf)
             {
                 for (int i=0 ; i<size ; i++)
                 {
-                    data[i] = dataP[tempReadIdx++];
+                    data[i] = bufP[tempReadIdx++];
                     tempReadIdx %= buf.Length;
                     peekCount++;
                 }
